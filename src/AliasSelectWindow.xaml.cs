@@ -14,6 +14,11 @@ namespace SLMConfiguration
             InitializeComponent();
         }
 
+        private void OK_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+
         // Hack to force the sort up/down arrow to always display on the column header
         private void GridViewColumnHeader_Loaded(object sender, RoutedEventArgs e)
         {

@@ -133,7 +133,7 @@ namespace SLMConfiguration.Model
 
             //Before loading the HTML Help library explicitly, check if it is signed and verified.
 
-            BasicAspenSecurityChecks verifyTheLibrary = new Model.BasicAspenSecurityChecks();
+            BasicAspenSecurityChecks verifyTheLibrary = new BasicAspenSecurityChecks();
             bool loadTheLibrary=false;
             // The library is loaded only after this check passes; a false result leaves
             // _helpDllVar null and no code from the file runs.

@@ -966,7 +966,7 @@ namespace SLMConfiguration.ViewModel
 
                     // Registry keys that are IPs are shown by host name, falling back to the IP.
                     // Name keys get their resolved IP, falling back to the name.
-                    if (HelperFunctions.IsIPAddress(kvp.Key))
+                    if (DnsHelper.IsValidIPAddress(kvp.Key))
                     {
                         string ipAdd = string.Empty;
                         ipAdd = DnsHelper.GetHostName(kvp.Key);
@@ -2008,7 +2008,7 @@ namespace SLMConfiguration.ViewModel
             foreach (KeyValuePair<string, List<string>> kvp in SLMRegistry.SLMRegistryInformation.RedunServers)
             {
 
-                if (HelperFunctions.IsIPAddress(kvp.Key))
+                if (DnsHelper.IsValidIPAddress(kvp.Key))
                 {
                     svm = new ServerViewModel(this) { Server = new Server { ServerName = DnsHelper.GetHostName(kvp.Key), ServerIP = kvp.Key } };
                 }
