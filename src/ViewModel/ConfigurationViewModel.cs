@@ -268,7 +268,6 @@ namespace SLMConfiguration.ViewModel
                         }
                         else if (!String.IsNullOrEmpty(hostName))
                         {
-                            hostName = DnsHelper.GetHostName(ipAddress);
                             if (!String.IsNullOrEmpty(hostName))
                             {
                                 _txtAddServer = hostName;
