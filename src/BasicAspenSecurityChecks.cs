@@ -194,7 +194,9 @@ namespace SLMConfiguration
                 // Skip revocation checks to avoid time-consuming URL calls
                 X509Chain chain = new X509Chain();
                 chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
-                chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllFlags;
+                // Only the certificate's dates are let pass, since a signature outlives its
+                // certificate; an untrusted root or any other chain error fails the build.
+                chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreNotTimeValid;
                 // Returns false when Build fails or throws, and the reason goes to the console,
                 // not to Err.
                 valid = chain.Build(c2);
