@@ -3,6 +3,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -13,13 +14,14 @@ namespace SLMConfiguration
     {
         /// <summary>
         /// Holds the failure text of the last VerifyFileIsAspenSigned call, and stays empty on
-        /// success or when the subject or chain check fails.
+        /// success or when the subject, chain or file signature check fails.
         /// </summary>
         public String Err { get; set; }
 
         /// <summary>
         /// True only when the file exists and has a signing certificate whose subject has C=US and
-        /// CN and O equal to the vendor name, and whose chain builds.
+        /// CN and O equal to the vendor name, whose chain builds, and whose signature over the
+        /// file's contents verifies.
         /// </summary>
         public Boolean VerifyFileIsAspenSigned(String filePath)
         {
@@ -52,7 +54,7 @@ namespace SLMConfiguration
                 if (!String.IsNullOrWhiteSpace(x509.Subject))
                 {
                     if (ValidateCertSubjectAsBelneLiaSigned(x509.Subject))
-                        valid = ValidateCert509Chain(x509);
+                        valid = ValidateCert509Chain(x509) && VerifyFileSignature(filePath);
                 }
 
             return valid;
@@ -113,7 +115,7 @@ namespace SLMConfiguration
                             {
                                 // Call helper method to work with Cert Subject from that certificate
                                 if (ValidateCertSubjectAsBelneLiaSigned(c2.Subject))
-                                    valid = ValidateCert509Chain(c2);
+                                    valid = ValidateCert509Chain(c2) && VerifyFileSignature(callingAssembly.GetModules()[0].FullyQualifiedName);
                             }
                         }
                     }
@@ -211,5 +213,78 @@ namespace SLMConfiguration
             }
             return valid;
         }
+
+        // The certificate read from a file says nothing of its contents: WinVerifyTrust checks the
+        // Authenticode signature over them, and the chain as of the signature's timestamp where
+        // it has one.
+        private Boolean VerifyFileSignature(String filePath)
+        {
+            Boolean valid = false;
+            IntPtr fileInfo = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WinTrustFileInfo)));
+            Marshal.StructureToPtr(new WinTrustFileInfo { cbStruct = Marshal.SizeOf(typeof(WinTrustFileInfo)), pcwszFilePath = filePath }, fileInfo, false);
+            try
+            {
+                WinTrustData data = new WinTrustData
+                {
+                    cbStruct = Marshal.SizeOf(typeof(WinTrustData)),
+                    dwUIChoice = WTD_UI_NONE,
+                    fdwRevocationChecks = WTD_REVOKE_NONE,
+                    dwUnionChoice = WTD_CHOICE_FILE,
+                    pFile = fileInfo,
+                    // Skip revocation checks to avoid time-consuming URL calls, as for the chain
+                    dwProvFlags = WTD_REVOCATION_CHECK_NONE
+                };
+                valid = (WinVerifyTrust(IntPtr.Zero, WINTRUST_ACTION_GENERIC_VERIFY_V2, ref data) == 0);
+                if (!valid)
+                {
+                    Console.WriteLine("File signature does not verify.");
+                }
+            }
+            catch (Exception se)
+            {
+                Console.WriteLine(se.Message);
+            }
+            finally
+            {
+                Marshal.DestroyStructure(fileInfo, typeof(WinTrustFileInfo));
+                Marshal.FreeHGlobal(fileInfo);
+            }
+            return valid;
+        }
+
+        private static readonly Guid WINTRUST_ACTION_GENERIC_VERIFY_V2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
+        private const int WTD_UI_NONE = 2;
+        private const int WTD_REVOKE_NONE = 0;
+        private const int WTD_CHOICE_FILE = 1;
+        private const int WTD_REVOCATION_CHECK_NONE = 0x10;
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct WinTrustFileInfo
+        {
+            public int cbStruct;
+            public string pcwszFilePath;
+            public IntPtr hFile;
+            public IntPtr pgKnownSubject;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct WinTrustData
+        {
+            public int cbStruct;
+            public IntPtr pPolicyCallbackData;
+            public IntPtr pSIPClientData;
+            public int dwUIChoice;
+            public int fdwRevocationChecks;
+            public int dwUnionChoice;
+            public IntPtr pFile;
+            public int dwStateAction;
+            public IntPtr hWVTStateData;
+            public IntPtr pwszURLReference;
+            public int dwProvFlags;
+            public int dwUIContext;
+        }
+
+        [DllImport("wintrust.dll")]
+        private static extern int WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid pgActionID, ref WinTrustData pWVTData);
     }
 }
