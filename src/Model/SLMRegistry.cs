@@ -603,9 +603,8 @@ namespace SLMConfiguration.Model
                 {
                     SLMRegistryInformation.dwIgnoreLocalKey = 0;
                 }
-                // no-net is always written as 0, whatever dwConnectedToNetwork holds. A later load
-                // will therefore read the machine as connected.
-                rkKey.SetValue(REGKEY_NONET, 0, RegistryValueKind.DWord);
+                // no-net holds the inverse of dwConnectedToNetwork, as the load reads it.
+                rkKey.SetValue(REGKEY_NONET, SLMRegistryInformation.dwConnectedToNetwork == 0 ? 1 : 0, RegistryValueKind.DWord);
               
                 rkKey.SetValue(REGKEY_ENABLEPROJECTTRACKING, SLMRegistryInformation.dwProjectTracking, RegistryValueKind.DWord);
 
