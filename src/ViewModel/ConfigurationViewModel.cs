@@ -2006,6 +2006,7 @@ namespace SLMConfiguration.ViewModel
             ServerViewModel svm;
             foreach (KeyValuePair<string, List<string>> kvp in SLMRegistry.SLMRegistryInformation.RedunServers)
             {
+                foundBucket = false;
 
                 if (DnsHelper.IsValidIPAddress(kvp.Key))
                 {
