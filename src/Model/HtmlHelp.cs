@@ -70,9 +70,9 @@ namespace SLMConfiguration.Model
                 strError = SLM_Configuration_Wizard_HELP_FILES;
                 return false;
             }
-            // GetValue returns null for a missing value, so ToString throws here rather than
-            // reaching the blank check below. The same applies to the later GetValue calls.
-            strAspenCommonDir = regKeyBelneLiaRootLocation.GetValue(strAspenCommon_RegKey).ToString();
+            // GetValue returns null for a missing value, which Convert.ToString turns into an
+            // empty string for the blank checks below. The same applies to the later GetValue calls.
+            strAspenCommonDir = Convert.ToString(regKeyBelneLiaRootLocation.GetValue(strAspenCommon_RegKey));
 
 
             if (string.IsNullOrWhiteSpace(strAspenCommonDir))
@@ -90,7 +90,7 @@ namespace SLMConfiguration.Model
 
             string strVersion = null;
             string strProdVerMajor = null;
-            strVersion = productSetupRegKey.GetValue(strATVersion_RegKey).ToString();
+            strVersion = Convert.ToString(productSetupRegKey.GetValue(strATVersion_RegKey));
             // Only the part before the first dot is used in the folder key. For example, "12.1.0"
             // gives "12".
             if (strVersion.IndexOf('.') != -1)
@@ -117,11 +117,11 @@ namespace SLMConfiguration.Model
 
 
             //get landing page setting from Registry
-            strLandingPagePath = productSetupRegKey.GetValue(strLandingPagePath_Key).ToString();
+            strLandingPagePath = Convert.ToString(productSetupRegKey.GetValue(strLandingPagePath_Key));
             //get Help Extractor path setting from Registry
-            strHelpExtractExePath = productSetupRegKey.GetValue(strHelpExtractExePath_Key).ToString();
+            strHelpExtractExePath = Convert.ToString(productSetupRegKey.GetValue(strHelpExtractExePath_Key));
             //get Html Folder path setting from Registry
-            strHtmlDir = productSetupRegKey.GetValue(strHtmlHelpFolderLocationKeyName).ToString();
+            strHtmlDir = Convert.ToString(productSetupRegKey.GetValue(strHtmlHelpFolderLocationKeyName));
 
 
             string strLastRelBldPlusHtmlHelpDLLName = Path.Combine(strHtmlDir, strHtmlHelp_Dll);

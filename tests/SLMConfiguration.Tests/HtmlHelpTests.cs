@@ -20,7 +20,15 @@ namespace SLMConfiguration.Tests
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
             try
             {
+                SetValues(SetupKey);
+                Assert.False(help.OpenHelpTopic());
+                Assert.Equal("SLM Configuration Help files not found on this system.", help.GetHelpError());
+
                 SetValues(SetupKey, "ASPENCOMMON", folder);
+                SetValues(ProductKey);
+                Assert.False(help.OpenHelpTopic());
+                Assert.Equal("BelneLia Help libraries not found on this system.", help.GetHelpError());
+
                 SetValues(ProductKey, "ATProductVersion", "12.1", "HtmlHelpRoot", "index.htm", "HtmlHelpExtractor", "extract.exe",
                     "HtmlHelp12FolderLocation", folder, "HtmlHelp12FolderLocation64", folder);
                 Assert.False(help.OpenHelpTopic());
