@@ -617,20 +617,11 @@ namespace SLMConfiguration.Model
 
                 rkKey.SetValue(REGKEY_RANDOMSERVER, SLMRegistryInformation.dwRandomServer, RegistryValueKind.DWord);
                 rkKey.SetValue(REGKEY_IGNORELOCAL, SLMRegistryInformation.dwIgnoreLocalKey, RegistryValueKind.DWord);
-                // Each licence-type flag is written only when it is 1. Turning a flag off leaves
-                // any earlier value of 1 in the registry.
-                if (SLMRegistryInformation.dwUseAEALicense == 1)
-                {
-                    rkKey.SetValue(REGKEY_USE_AEA_LICENSES, SLMRegistryInformation.dwUseAEALicense, RegistryValueKind.DWord);
-                }
-                if (SLMRegistryInformation.dwUseAETLicense == 1)
-                {
-                    rkKey.SetValue(REGKEY_USE_AET_LICENSES, SLMRegistryInformation.dwUseAETLicense, RegistryValueKind.DWord);
-                }
-                if (SLMRegistryInformation.dwUseSLMLicense == 1)
-                {
-                    rkKey.SetValue(REGKEY_USE_SLM_LICENSES, SLMRegistryInformation.dwUseSLMLicense, RegistryValueKind.DWord);
-                }
+                // Each licence-type flag is written whatever its value, so a flag turned off
+                // replaces an earlier value of 1.
+                rkKey.SetValue(REGKEY_USE_AEA_LICENSES, SLMRegistryInformation.dwUseAEALicense, RegistryValueKind.DWord);
+                rkKey.SetValue(REGKEY_USE_AET_LICENSES, SLMRegistryInformation.dwUseAETLicense, RegistryValueKind.DWord);
+                rkKey.SetValue(REGKEY_USE_SLM_LICENSES, SLMRegistryInformation.dwUseSLMLicense, RegistryValueKind.DWord);
                 rkKey.SetValue(REGKEY_SEARCH_ALL_BUCKETS, SLMRegistryInformation.dwSearchALLBuckets, RegistryValueKind.DWord);
                 // A zero usage-log interval is not written, so any earlier value stays.
                 if (SLMRegistryInformation.dwUsageLogInterval > 0)
