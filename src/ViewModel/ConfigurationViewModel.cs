@@ -648,11 +648,10 @@ namespace SLMConfiguration.ViewModel
                                     {
                                         if (!String.Equals("10.0.0.1", addServer, StringComparison.OrdinalIgnoreCase))
                                         {
-                                            // Contains makes this a substring test against the
-                                            // whole multi-line name. An alias such as "srv"
-                                            // therefore matches an existing "srv1", and so does
-                                            // any alias already listed under another server.
-                                            if (String.Compare(svm.ServerName, addServer, StringComparison.OrdinalIgnoreCase) == 0 || svm.ServerName.Contains(addServer))
+                                            // Each line of a multi-line name or IP is compared
+                                            // whole, so an alias already listed under another
+                                            // server matches, and "srv" does not match "srv1".
+                                            if (String.Compare(svm.ServerName, addServer, StringComparison.OrdinalIgnoreCase) == 0 || svm.ServerName.Split(new[] { Environment.NewLine }, StringSplitOptions.None).Any(name => String.Equals(name.Trim(), addServer, StringComparison.OrdinalIgnoreCase)))
                                             {
                                                 bFound = true;
                                                 StatusErrorColor = Properties.Resources.StatusMessageColorError;
@@ -662,7 +661,7 @@ namespace SLMConfiguration.ViewModel
                                                 return;
                                             }
 
-                                            if (String.Compare(svm.ServerIP, addServer, StringComparison.OrdinalIgnoreCase) == 0 || svm.ServerIP.Contains(addServer))
+                                            if (String.Compare(svm.ServerIP, addServer, StringComparison.OrdinalIgnoreCase) == 0 || svm.ServerIP.Split(new[] { Environment.NewLine }, StringSplitOptions.None).Any(ip => String.Equals(ip.Trim(), addServer, StringComparison.OrdinalIgnoreCase)))
                                             {
                                                 bFound = true;
                                                 StatusErrorColor = Properties.Resources.StatusMessageColorError;
