@@ -15,14 +15,10 @@ namespace SLMConfiguration.ViewModel
         public ServerViewModel()
         {
             _server = new Model.Server();
-            // The header is built once here from the new, empty Server, so it shows blank name and
-            // address; later changes to ServerName or ServerIP never update it.
-            _header = "Buckets for:" + Environment.NewLine + ServerName + " " + Environment.NewLine + "(" + ServerIP + ")";
         }
         public ServerViewModel(ConfigurationViewModel cvm)
         {
             _server = new Model.Server();
-            _header = "Buckets for:" + Environment.NewLine + ServerName + " " + Environment.NewLine + "(" + ServerIP + ")";
             _cvm = cvm;
             // The write right is copied once from the configuration view model; later changes
             // there are not picked up.
@@ -32,21 +28,16 @@ namespace SLMConfiguration.ViewModel
         {
             _server = new Server() { ServerName = _serverName, ServerIP = _serverIP };
             _server.Buckets = _buckets;
-            // Header is fixed at construction and is not refreshed if ServerName or ServerIP
-            // change later.
-            _header = "Buckets for:" + Environment.NewLine + ServerName + " " + Environment.NewLine + "(" + ServerIP + ")";
         }
         public ServerViewModel(string _serverName, string _serverIP, ObservableCollection<BucketViewModel> _buckets, ConfigurationViewModel cvm)
         {
             _server = new Server() { ServerName = _serverName, ServerIP = _serverIP };
             _server.Buckets = _buckets;
-            _header = "Buckets for:" + Environment.NewLine + ServerName + " " + Environment.NewLine + "(" + ServerIP + ")";
             _cvm = cvm;
             IsAbleToWriteToRegistry = cvm.IsAbleToWriteToRegistry;
         }
 
         private Model.Server _server;
-        private string _header;
         private BucketViewModel _selectedBucket;
         private ConfigurationViewModel _cvm;
         private bool _isAbleToWriteToRegistry;
@@ -114,6 +105,7 @@ namespace SLMConfiguration.ViewModel
                 {
                     Server.ServerName = value;
                     RaisePropertyChanged("ServerName");
+                    RaisePropertyChanged("Header");
                 }
             }
         }
@@ -129,11 +121,15 @@ namespace SLMConfiguration.ViewModel
                 {
                     Server.ServerIP = value;
                     RaisePropertyChanged("ServerIP");
+                    RaisePropertyChanged("Header");
                 }
             }
         }
 
-        public string Header { get { return _header; } }
+        /// <summary>
+        /// Built from the current ServerName and ServerIP on every read.
+        /// </summary>
+        public string Header { get { return "Buckets for:" + Environment.NewLine + ServerName + " " + Environment.NewLine + "(" + ServerIP + ")"; } }
 
         public BucketViewModel SelectedBucket
         {
