@@ -73,6 +73,7 @@ namespace SLMConfiguration.Model
             // GetValue returns null for a missing value, which Convert.ToString turns into an
             // empty string for the blank checks below. The same applies to the later GetValue calls.
             strAspenCommonDir = Convert.ToString(regKeyBelneLiaRootLocation.GetValue(strAspenCommon_RegKey));
+            regKeyBelneLiaRootLocation.Close();
 
 
             if (string.IsNullOrWhiteSpace(strAspenCommonDir))
@@ -122,6 +123,7 @@ namespace SLMConfiguration.Model
             strHelpExtractExePath = Convert.ToString(productSetupRegKey.GetValue(strHelpExtractExePath_Key));
             //get Html Folder path setting from Registry
             strHtmlDir = Convert.ToString(productSetupRegKey.GetValue(strHtmlHelpFolderLocationKeyName));
+            productSetupRegKey.Close();
 
 
             string strLastRelBldPlusHtmlHelpDLLName = Path.Combine(strHtmlDir, strHtmlHelp_Dll);
