@@ -173,15 +173,16 @@ namespace SLMConfiguration.Model
                     }
 
                     // The new Servers element goes under the first Configuration element. If there
-                    // is none, First throws and the catch discards the error.
+                    // is none, First throws and the error reaches the caller.
                     doc.Descendants("Configuration").First().Add(parent);
                 }
-                // Any exception during the save is swallowed, so the caller cannot tell whether
-                // the file was written.
+                // Any exception during the save reaches the caller, which can tell that the file
+                // was not written.
                 doc.Save(filename);
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
