@@ -270,10 +270,15 @@ namespace SLMConfiguration.Model
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(List<License>));
                 TextReader txtreader = new StreamReader(fileName);
-                // If Deserialize throws, Close is not reached and the file stays open until the
-                // reader is finalized.
-                lics = (List<License>)serializer.Deserialize(txtreader);
-                txtreader.Close();
+                // The reader is closed even when Deserialize throws.
+                try
+                {
+                    lics = (List<License>)serializer.Deserialize(txtreader);
+                }
+                finally
+                {
+                    txtreader.Close();
+                }
 
             }
             return lics;
