@@ -67,14 +67,14 @@ namespace SLMConfiguration.Model
                         // and is always rolled back to its saved value, or deleted when it was -1.
                         EnableIgnoreLocalKey();
 
-                        // If construction throws, the exception is swallowed and the field stays
-                        // null, so callers get null back and the next access retries the whole
-                        // bracket.
+                        // If construction throws, the exception reaches the caller after the
+                        // finally block, the field stays null, and the next access retries the
+                        // whole bracket.
                         _mySecServer = new Interop.SECSERVEROBJECTLib.SecServer();
                     }
                     catch (Exception)
                     {
-
+                        throw;
                     }
                     finally
                     {
