@@ -277,7 +277,7 @@ namespace SLMConfiguration.ViewModel
 
                         //Check the license server version
                         ulong dwFlags = 0;
-                        double dblVersionNumber = 0;
+                        Version serverVersion = new Version(0, 0);
                         int iRet = -1;
                         // The 64-bit and 32-bit native entry points are chosen by process bitness.
                         // structSz must be set to the marshalled size before the call. Error
@@ -295,12 +295,11 @@ namespace SLMConfiguration.ViewModel
                                 iRet = SLM.VLSgetServInfo64(enteredServer, ref pStServInfo, "", dwFlags);
                                 if (iRet == 0)
                                 {
-                                    // The version is built as the text "major.minor" and parsed as
-                                    // a double. Major 9, minor 6 gives 9.6. The minor number is
-                                    // read as decimal digits, so minor 10 gives 9.10, which equals
-                                    // 9.1 and compares below 9.6. If parsing fails, the value
-                                    // stays 0.
-                                    double.TryParse(string.Format("{0}.{1}", pStServInfo.major_no, pStServInfo.minor_no), out dblVersionNumber);
+                                    // The version is built from the two numbers and compared as a
+                                    // version, whatever the locale. Major 9, minor 6 gives 9.6, and
+                                    // minor 10 gives 9.10, above 9.6. A negative number throws, and
+                                    // the value stays 0.0.
+                                    serverVersion = new Version(pStServInfo.major_no, pStServInfo.minor_no);
                                 }
                             }
                             catch (System.Exception)
@@ -323,7 +322,7 @@ namespace SLMConfiguration.ViewModel
                                 iRet = SLM.VLSgetServInfo(enteredServer, ref pStServInfo, "", dwFlags);
                                 if (iRet == 0)
                                 {
-                                    double.TryParse(string.Format("{0}.{1}", pStServInfo.major_no, pStServInfo.minor_no), out dblVersionNumber);
+                                    serverVersion = new Version(pStServInfo.major_no, pStServInfo.minor_no);
                                 }
                             }
                             catch (System.Exception)
@@ -338,9 +337,9 @@ namespace SLMConfiguration.ViewModel
                         }
 
                         // The version warning appears only when the query succeeded. When the
-                        // server could not be queried (iRet != 0), dblVersionNumber is still 0,
+                        // server could not be queried (iRet != 0), serverVersion is still 0.0,
                         // but no prompt is shown and the flow continues.
-                        if (dblVersionNumber < 9.6 && iRet == 0)
+                        if (serverVersion < new Version(9, 6) && iRet == 0)
                         {
                             if (MessageBox.Show("Your license server must be ixreRio V12 or later.\n\r" +
                                                 "\n\r" + "Do you still wish to add the server?",
