@@ -304,8 +304,15 @@ namespace SLMConfiguration.Model
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(List<InitLicenseInfo>));
                     TextReader txtreader = new StreamReader(fileName);
-                    licList = (List<InitLicenseInfo>)serializer.Deserialize(txtreader);
-                    txtreader.Close();
+                    // The reader is closed even when Deserialize throws.
+                    try
+                    {
+                        licList = (List<InitLicenseInfo>)serializer.Deserialize(txtreader);
+                    }
+                    finally
+                    {
+                        txtreader.Close();
+                    }
 
                 }
             }
