@@ -637,6 +637,7 @@ namespace SLMConfiguration.Model
 
 
 
+                rkKey.Close();
                 // The second argument, false, means a missing subkey is not an error, so the first
                 // save works.
                 rkRegistry.DeleteSubKey(SLMHYPCONFIGURATIONSERVERSPATH, false);
@@ -651,6 +652,7 @@ namespace SLMConfiguration.Model
                     iServerNumber++;
                 }
 
+                rkKey.Close();
                 rkRegistry.DeleteSubKey(SLMHYPCONFIGURATIONBUCKETSPATH, false);
                 rkKey = rkRegistry.CreateSubKey(SLMHYPCONFIGURATIONBUCKETSPATH);
                 string bucketlist;
@@ -667,6 +669,8 @@ namespace SLMConfiguration.Model
                     if (bucketlist.Length > 0) bucketlist = bucketlist.Substring(0, bucketlist.Length - 1);
                     rkKey.SetValue(lc.Key, bucketlist);
                 }
+                rkKey.Close();
+                rkRegistry.Close();
 
                 return returnValue;
             }
