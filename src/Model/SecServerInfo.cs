@@ -472,6 +472,7 @@ namespace SLMConfiguration.Model
                         string registryValue = regKey.GetValue(originalKey).ToString();
                         if (registryValue != null)
                         {
+                            regKey.Close();
                             return int.Parse(registryValue);
                         }
                         regKey.Close();
