@@ -498,6 +498,7 @@ namespace SLMConfiguration.Model
                         if (originalValue != -1)
                         {
                             regKey.SetValue(m_SuppressBroadcasts, originalValue, RegistryValueKind.DWord);
+                            regKey.Close();
                         }
                         else
                         {
@@ -524,6 +525,7 @@ namespace SLMConfiguration.Model
                         if (originalValue != -1)
                         {
                             regKey.SetValue(keyValue, originalValue, RegistryValueKind.DWord);
+                            regKey.Close();
                         }
                         else
                         {
