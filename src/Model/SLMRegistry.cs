@@ -170,6 +170,7 @@ namespace SLMConfiguration.Model
                     (Application.Current as App).VM.LoadingBarVisibility = "Collapsed";
                     (Application.Current as App).VM.InitLicenseDetailsWindowVis = "Visible";
                 }
+                myProcess.Dispose();
 
             }
             catch (Exception exc)
