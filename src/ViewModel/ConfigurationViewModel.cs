@@ -2068,6 +2068,8 @@ namespace SLMConfiguration.ViewModel
 
                 this.Servers.Add(svm);
             }
+            lss.Release();
+            lss = null;
         }
 
         public void ForceUpdateIniList()
