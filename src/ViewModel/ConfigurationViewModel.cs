@@ -1697,7 +1697,7 @@ namespace SLMConfiguration.ViewModel
             string fileName = "SLM_Configuration";
             // Export runs regedit twice into temp files whose names include the current ticks:
             // first the Wow6432Node key, then the native key. The two are merged into the chosen
-            // file.
+            // file, and then deleted.
             string tempPath = Environment.GetEnvironmentVariable("TEMP");
             string slmRegistryFile1 = tempPath + "\\" + fileName + DateTime.Now.Ticks.ToString() + ".reg";
             if (System.Windows.Forms.MessageBox.Show("This will export Registry settings, continue?", "SLM Configuration",
@@ -1758,6 +1758,8 @@ namespace SLMConfiguration.ViewModel
                             }
                         }
                     }
+                    System.IO.File.Delete(tempPath64);
+                    System.IO.File.Delete(slmRegistryFile1);
                     this.StatusErrorColor = Properties.Resources.StatusMessageColorBlue;
                     this.ApplyChangesMessage = "Registry export completed successfully...";
                 }
