@@ -451,10 +451,10 @@ namespace SLMConfiguration.Model
                     if (rkTemp != null)
                     {
                         string[] Keys = rkTemp.GetValueNames();
-                        // The value names are sorted as strings, not as numbers. Names "1", "2"
-                        // and "10" load in the order "1", "10", "2", and Servers follows that
+                        // The value names are numbers, so shorter names sort first. Names "1",
+                        // "2" and "10" load in the order "1", "2", "10", and Servers follows that
                         // order.
-                        Array.Sort(Keys, StringComparer.InvariantCulture);
+                        Keys = Keys.OrderBy(k => k.Length).ThenBy(k => k, StringComparer.InvariantCulture).ToArray();
 
                         foreach (string myKey in Keys)
                         {

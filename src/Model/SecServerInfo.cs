@@ -636,7 +636,8 @@ namespace SLMConfiguration.Model
                 {
                     //Check if expected keys are in the registry.
                     string[] keyValues = regKey.GetValueNames();
-                    System.Array.Sort(keyValues, StringComparer.InvariantCulture);
+                    // The value names are numbers, so shorter names sort first: "2" before "10".
+                    keyValues = keyValues.OrderBy(k => k.Length).ThenBy(k => k, StringComparer.InvariantCulture).ToArray();
                     foreach (var keyValue in keyValues)
                     {
                         if (keyValue.Length > 0)
