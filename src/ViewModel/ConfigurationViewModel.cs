@@ -1765,8 +1765,9 @@ namespace SLMConfiguration.ViewModel
                 }
                 else
                 {
-                    this.StatusErrorColor = Properties.Resources.StatusMessageColorError;
-                    this.ApplyChangesMessage = "Unexpected Error, please try again.";
+                    // The save dialog answers OK or Cancel, so this is a cancel: the export ends
+                    // with no message, as when the first question is answered No.
+                    this.ApplyChangesMessage = "";
                 }
             }       
             else
