@@ -986,11 +986,18 @@ namespace SLMConfiguration.ViewModel
                     List<string> buckets = new List<string>();
                     string tmp = "";
                     bw_lss.GetBucketList(kvp.Key, ref buckets, ref tmp);
+                    // A server whose list can't be read offers its saved buckets instead, so they
+                    // stay selected and the next Apply keeps them.
+                    if (!String.IsNullOrEmpty(tmp) && SLMRegistry.SLMRegistryInformation.ServerBuckets.ContainsKey(kvp.Key))
+                    {
+                        buckets = SLMRegistry.SLMRegistryInformation.ServerBuckets[kvp.Key];
+                        tmp = "";
+                    }
 
-                    // Buckets appear only when the list could be read (empty tmp) and the registry
-                    // has saved buckets for this key. Saved buckets that the server still offers
-                    // come first, selected, in registry order. The rest of the server's buckets
-                    // follow, unselected. Matching ignores case.
+                    // Buckets appear only when the list could be read or was stood in for above
+                    // (empty tmp) and the registry has saved buckets for this key. Saved buckets
+                    // that the server still offers come first, selected, in registry order. The
+                    // rest of the server's buckets follow, unselected. Matching ignores case.
                     if (String.IsNullOrEmpty(tmp))
                     {
                         if (SLMRegistry.SLMRegistryInformation.ServerBuckets.ContainsKey(kvp.Key))
@@ -2020,6 +2027,12 @@ namespace SLMConfiguration.ViewModel
                 List<string> buckets = new List<string>();
                 tmp = "";
                 lss.GetBucketList(kvp.Key, ref buckets, ref tmp);
+                // As in the preload, a server whose list can't be read offers its saved buckets.
+                if (!String.IsNullOrEmpty(tmp) && SLMRegistry.SLMRegistryInformation.ServerBuckets.ContainsKey(kvp.Key))
+                {
+                    buckets = SLMRegistry.SLMRegistryInformation.ServerBuckets[kvp.Key];
+                    tmp = "";
+                }
 
                 if (String.IsNullOrEmpty(tmp))
                 {
