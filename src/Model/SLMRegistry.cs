@@ -72,7 +72,7 @@ namespace SLMConfiguration.Model
         }
 
         /// <summary>
-        /// Runs after every worker run, whether it succeeded or failed. It clears _anyServersAdded,
+        /// Runs after every worker run, whether it succeeded or failed. It clears AnyServersAdded,
         /// so a later run only avoids the no-net arguments if InitRunAtLeastOnce was set or new
         /// servers are added again.
         /// </summary>
@@ -80,7 +80,7 @@ namespace SLMConfiguration.Model
         {
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                (Application.Current as App).VM._anyServersAdded = false;
+                (Application.Current as App).VM.AnyServersAdded = false;
                 // Undoes the wait cursor that DoWork set.
                 Mouse.OverrideCursor = null;
             }));
@@ -103,7 +103,7 @@ namespace SLMConfiguration.Model
 
                 // Passes "/s no-net" only when the tool has never succeeded in this session and no
                 // servers were added. Otherwise it runs with no arguments.
-                if (!InitRunAtLeastOnce && !(Application.Current as App).VM._anyServersAdded)
+                if (!InitRunAtLeastOnce && !(Application.Current as App).VM.AnyServersAdded)
                 {
                     cmdargs = "/s no-net";
                 }

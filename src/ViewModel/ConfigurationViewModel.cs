@@ -756,7 +756,7 @@ namespace SLMConfiguration.ViewModel
 
                                 // This flag makes the next Apply force a license update (see
                                 // needForceUpdateLicenses).
-                                _anyServersAdded = true;
+                                AnyServersAdded = true;
                                 IsDirtyFlag = true;
                                 this.ApplyChangesMessage = "";
 
@@ -891,8 +891,8 @@ namespace SLMConfiguration.ViewModel
                 SLMRegistry.SLMRegistryInformation.Servers = servers;
                 SLMRegistry.SLMRegistryInformation.ServerBuckets = serverBuckets;
 
-                // This reduces to _anyServersAdded || ChkBroadcastInterval.
-                bool needForceUpdateLicenses = (!_anyServersAdded && Configuration.ChkBroadcastInterval) || _anyServersAdded;
+                // This reduces to AnyServersAdded || ChkBroadcastInterval.
+                bool needForceUpdateLicenses = (!AnyServersAdded && Configuration.ChkBroadcastInterval) || AnyServersAdded;
                 if (slmReg.WriteSLMRegistryInformation(needForceUpdateLicenses))
                 {
                     this.ApplyChangesMessage = "Settings changed successfully!";
@@ -1473,7 +1473,7 @@ namespace SLMConfiguration.ViewModel
         /// Unlike the other properties, this raises no change notification.
         /// </summary>
         public bool IsDirtyFlag { get; set; }
-        public bool _anyServersAdded { get; set; }
+        public bool AnyServersAdded { get; set; }
         public bool ResolveServerNames
         {
             get { return _resolveServerNames; }
