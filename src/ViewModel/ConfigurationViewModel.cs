@@ -1145,21 +1145,14 @@ namespace SLMConfiguration.ViewModel
             get { return this.Configuration.ExpiryReminder; }
             set
             {
-                int aResult;
-                if (value is int)
-                {
-                    if (Int32.TryParse(value.ToString(), out aResult))
-                    {
-                        if (aResult < 0) return;
+                if (value < 0) return;
 
-                        if (this.Configuration.ExpiryReminder != aResult)
-                        {
-                            this.StatusErrorColor = Properties.Resources.StatusMessageColorBlue;
-                            this.Configuration.ExpiryReminder = aResult;
-                            _enableApplyChanges = true;
-                            RaisePropertyChanged("ExpiryReminder");
-                        }
-                    }
+                if (this.Configuration.ExpiryReminder != value)
+                {
+                    this.StatusErrorColor = Properties.Resources.StatusMessageColorBlue;
+                    this.Configuration.ExpiryReminder = value;
+                    _enableApplyChanges = true;
+                    RaisePropertyChanged("ExpiryReminder");
                 }
             }
         }
