@@ -268,10 +268,7 @@ namespace SLMConfiguration.ViewModel
                         }
                         else if (!String.IsNullOrEmpty(hostName))
                         {
-                            if (!String.IsNullOrEmpty(hostName))
-                            {
-                                _txtAddServer = hostName;
-                            }
+                            _txtAddServer = hostName;
                         }
 
 
@@ -469,8 +466,6 @@ namespace SLMConfiguration.ViewModel
                                     }
                                     else
                                     {
-                                        string count = "";
-
                                         // The COM error dialog is created on first use and then
                                         // reused for the lifetime of this view model.
                                         if (_slmCommonErrorDlg == null)
@@ -480,11 +475,6 @@ namespace SLMConfiguration.ViewModel
                                             _slmCommonErrorDlg.InformationFlag = 1;
                                         }
                                         _slmCommonErrorDlg.Display("SLM_LicenseProfile", tmp);
-
-                                        if (!String.IsNullOrEmpty(count))
-                                        {
-                                            tmp = count;
-                                        }
 
                                         if (MessageBox.Show("CheckoutLicense Error. " + "\n\r" + "Note: Your license server must be ixreRio V12 or later.\n\r" +
                                                             "\n\r" + "Do you still wish to add the server?",
