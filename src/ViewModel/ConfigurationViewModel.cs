@@ -353,7 +353,7 @@ namespace SLMConfiguration.ViewModel
 
                         foreach (ServerViewModel svm in this.Servers)
                         {
-                            string cachedServerIPTemp = svm.ServerIP.Replace("\r\n\r\n", "");
+                            string listedServerIP = svm.ServerIP.Replace("\r\n\r\n", "");
                             // A server counts as a duplicate if the name, the stored IP or the
                             // resolved IP matches an existing entry. Each match stops the add and
                             // clears the input box.
@@ -366,7 +366,7 @@ namespace SLMConfiguration.ViewModel
                                 return;
                             }
 
-                            if (String.Compare(cachedServerIPTemp, _txtAddServer, StringComparison.OrdinalIgnoreCase) == 0)
+                            if (String.Compare(listedServerIP, _txtAddServer, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 bFound = true;
                                 StatusErrorColor = Properties.Resources.StatusMessageColorError;
@@ -374,7 +374,7 @@ namespace SLMConfiguration.ViewModel
                                 ApplyChangesMessage = "Server is already in the list, please enter a different server!";
                                 return;
                             }
-                            if (!String.IsNullOrEmpty(ipAddress) && String.Compare(cachedServerIPTemp, ipAddress, StringComparison.OrdinalIgnoreCase) == 0)
+                            if (!String.IsNullOrEmpty(ipAddress) && String.Compare(listedServerIP, ipAddress, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 bFound = true;
                                 StatusErrorColor = Properties.Resources.StatusMessageColorError;
@@ -705,17 +705,17 @@ namespace SLMConfiguration.ViewModel
                                             // differs, the reverse-looked-up name is used only
                                             // when resolving names for a non-follower; otherwise
                                             // the alias text is kept.
-                                            string ipAdd = string.Empty;
-                                            string host = string.Empty;
-                                            host = DnsHelper.GetIPAddress(addServer);
-                                            if (!String.IsNullOrEmpty(host))
+                                            string aliasHost = string.Empty;
+                                            string aliasIP = string.Empty;
+                                            aliasIP = DnsHelper.GetIPAddress(addServer);
+                                            if (!String.IsNullOrEmpty(aliasIP))
                                             {
-                                                if (!String.Equals(host, ss.ServerIP, StringComparison.OrdinalIgnoreCase))
+                                                if (!String.Equals(aliasIP, ss.ServerIP, StringComparison.OrdinalIgnoreCase))
                                                 {
-                                                    ipAdd = DnsHelper.GetHostName(host);
-                                                    if (!String.IsNullOrEmpty(ipAdd) && (ResolveServerNames & !lbfollower))
+                                                    aliasHost = DnsHelper.GetHostName(aliasIP);
+                                                    if (!String.IsNullOrEmpty(aliasHost) && (ResolveServerNames & !lbfollower))
                                                     {
-                                                        aliasses = aliasses + Environment.NewLine + "    " + ipAdd;
+                                                        aliasses = aliasses + Environment.NewLine + "    " + aliasHost;
                                                         ipAddresses = ipAddresses + Environment.NewLine;
                                                     }
                                                     else
@@ -955,13 +955,13 @@ namespace SLMConfiguration.ViewModel
                     // Name keys get their resolved IP, falling back to the name.
                     if (DnsHelper.IsValidIPAddress(kvp.Key))
                     {
-                        string ipAdd = string.Empty;
-                        ipAdd = DnsHelper.GetHostName(kvp.Key);
-                        if (String.IsNullOrEmpty(ipAdd))
+                        string hostName = string.Empty;
+                        hostName = DnsHelper.GetHostName(kvp.Key);
+                        if (String.IsNullOrEmpty(hostName))
                         {
-                            ipAdd = kvp.Key;
+                            hostName = kvp.Key;
                         }
-                        svm = new ServerViewModel(this) { Server = new Server { ServerName = ipAdd, ServerIP = kvp.Key } };
+                        svm = new ServerViewModel(this) { Server = new Server { ServerName = hostName, ServerIP = kvp.Key } };
                     }
                     else
                     {
