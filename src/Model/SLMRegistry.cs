@@ -302,11 +302,11 @@ namespace SLMConfiguration.Model
                             // gives dwConnectedToNetwork 1, and any other number gives 0.
                             if (uintvalue == 0)
                             {
-                                SLMRegistryInformation.dwConnectedToNetwork = uint.Parse("1");
+                                SLMRegistryInformation.dwConnectedToNetwork = 1;
                             }
                             else
                             {
-                                SLMRegistryInformation.dwConnectedToNetwork = uint.Parse("0");
+                                SLMRegistryInformation.dwConnectedToNetwork = 0;
                             }
                         }
 
@@ -461,7 +461,7 @@ namespace SLMConfiguration.Model
                             // Skips the unnamed default value of the key.
                             if (myKey.Length > 0)
                             {
-                                //  7.3  This is a redundant server, so parse and add each item to the
+                                //  This is a redundant server, so parse and add each item to the
                                 //  redun server dictionary.
                                 List<string> li = rkTemp.GetValue(myKey).ToString().Split(',').ToList();
 
@@ -873,7 +873,7 @@ namespace SLMConfiguration.Model
                 string status = "";
                 // The string "no-net" is passed as the server name to query licences on the local
                 // machine.
-                List<License> localLicenses = secServerInfo.GetCommuterLicenses(SLMConfiguration.Model.SLMRegistry.REGKEY_NONET, ref status);
+                List<License> localLicenses = secServerInfo.GetCommuterLicenses(REGKEY_NONET, ref status);
                 // Union with the comparer keeps the first occurrence of each duplicate, so
                 // licences from the XML and the control list win over local ones.
                 licenses = licenses.Union(localLicenses, new MyLicenseComparer()).ToList();
