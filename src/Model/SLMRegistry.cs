@@ -98,7 +98,7 @@ namespace SLMConfiguration.Model
         {
             try
             {
-                string Path = System.IO.Path.Combine(GetSLMInitDir(), "SLMLicenseInit.exe");
+                string initToolPath = System.IO.Path.Combine(GetSLMInitDir(), "SLMLicenseInit.exe");
                 string cmdargs = "";
 
                 // Passes "/s no-net" only when the tool has never succeeded in this session and no
@@ -127,7 +127,7 @@ namespace SLMConfiguration.Model
                 // Output is redirected and no window is created. UseShellExecute must be false for
                 // redirection to work.
                 Process myProcess = new Process();
-                myProcess.StartInfo.FileName = Path;
+                myProcess.StartInfo.FileName = initToolPath;
                 myProcess.StartInfo.Arguments = cmdargs;
                 myProcess.StartInfo.UseShellExecute = false;
                 myProcess.StartInfo.CreateNoWindow = true;
@@ -733,11 +733,11 @@ namespace SLMConfiguration.Model
             // the base path of SLM-Configuration
             string returnValue;
 
-            string configurationHomeIDKey =
+            string commonFilesX86Folder =
                             Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFilesX86);
                                         // Uses the x86 Common Files folder, even in a 64-bit
                                         // process.
-                                        returnValue = System.IO.Path.Combine(configurationHomeIDKey, "BelneLia Shared");
+                                        returnValue = System.IO.Path.Combine(commonFilesX86Folder, "BelneLia Shared");
 
             return returnValue;
         }
@@ -836,10 +836,10 @@ namespace SLMConfiguration.Model
 
                 SecServerInfo secServerInfo = new SecServerInfo();
 
-                foreach (var Server in SLMRegistryInformation.Servers)
+                foreach (var server in SLMRegistryInformation.Servers)
                 {
                     string status = "";
-                    List<License> serverLicenses = secServerInfo.GetCommuterLicenses(Server, ref status);
+                    List<License> serverLicenses = secServerInfo.GetCommuterLicenses(server, ref status);
                     // The per-call status is discarded.
                     licenses = licenses.Union(serverLicenses, new MyLicenseComparer()).ToList();
                 }
