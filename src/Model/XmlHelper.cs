@@ -155,8 +155,8 @@ namespace SLMConfiguration.Model
                         // Servers with a null or empty name are not written.
                         if (!string.IsNullOrEmpty(server.ServerName))
                         {
-                            XElement testNode2 = new XElement("Server", new XAttribute("ServerName", server.ServerName.ToString()));
-                            parent.Add(testNode2);
+                            XElement serverElement = new XElement("Server", new XAttribute("ServerName", server.ServerName.ToString()));
+                            parent.Add(serverElement);
                         }
                     }
                 }
@@ -167,8 +167,8 @@ namespace SLMConfiguration.Model
                     {
                         if (!string.IsNullOrEmpty(server.ServerName))
                         {
-                            XElement testNode2 = new XElement("Server", new XAttribute("ServerName", server.ServerName.ToString()));
-                            parent.Add(testNode2);
+                            XElement serverElement = new XElement("Server", new XAttribute("ServerName", server.ServerName.ToString()));
+                            parent.Add(serverElement);
                         }
                     }
 
@@ -194,10 +194,10 @@ namespace SLMConfiguration.Model
                 // A missing settings file gives an empty list with no message.
                 if (File.Exists(GetSLMCommuteSetting()))
                 {
-                    XElement mhargs = XDocument.Load(GetSLMCommuteSetting()).Descendants("Servers").Select(setting => setting).FirstOrDefault();
-                    if (mhargs != null)
+                    XElement serversElement = XDocument.Load(GetSLMCommuteSetting()).Descendants("Servers").Select(setting => setting).FirstOrDefault();
+                    if (serversElement != null)
                     {
-                        var xml = from lv1 in mhargs.Descendants("Server")
+                        var xml = from lv1 in serversElement.Descendants("Server")
                                   select new
                                   {
                                       // A Server element without ServerName throws, and only the
