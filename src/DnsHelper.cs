@@ -34,7 +34,7 @@ namespace SLMConfiguration
             }
             catch (Exception ex)
             {
-                Trace.WriteLineIf(BelneLia.SLM.SLMCommute.Log.SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message.ToString(), "ERROR");
+                Trace.WriteLineIf(BelneLia.SLM.SLMCommute.Log.SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message, "ERROR");
                 return strHostName;
             }
             return strHostName;
@@ -84,7 +84,7 @@ namespace SLMConfiguration
             }
             catch (Exception ex)
             {
-                Trace.WriteLineIf(BelneLia.SLM.SLMCommute.Log.SLMTraceListener.TraceSwitch.TraceError, hostname + " ERROR: " + ex.Message.ToString(), "ERROR");
+                Trace.WriteLineIf(BelneLia.SLM.SLMCommute.Log.SLMTraceListener.TraceSwitch.TraceError, hostname + " ERROR: " + ex.Message, "ERROR");
 
                 return String.Empty;
             }
@@ -103,11 +103,11 @@ namespace SLMConfiguration
                 }
                 // Keeps the first label, so "myhost.domain.com" gives "myhost", and a failed
                 // reverse lookup leaves "" here, which is returned.
-                serverMachineNamename = hostname.ToString().Split(new char[] { '.' })[0];
+                serverMachineNamename = hostname.Split(new char[] { '.' })[0];
             }
             catch (Exception ex)
             {
-                Trace.WriteLineIf(BelneLia.SLM.SLMCommute.Log.SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message.ToString(), "ERROR");
+                Trace.WriteLineIf(BelneLia.SLM.SLMCommute.Log.SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message, "ERROR");
                 return hostname;
             }
             return serverMachineNamename;

@@ -30,7 +30,7 @@ namespace SLMConfiguration.Model
                 }
                 catch (Exception ex)
                 {
-                    System.Diagnostics.Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message.ToString(), "ERROR");
+                    System.Diagnostics.Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message, "ERROR");
                     return string.Empty;
                 }
             }
@@ -66,7 +66,7 @@ namespace SLMConfiguration.Model
                 }
                 catch (Exception ex)
                 {
-                    System.Diagnostics.Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message.ToString(), "ERROR");
+                    System.Diagnostics.Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message, "ERROR");
                     return string.Empty;
                 }
             }
@@ -93,7 +93,7 @@ namespace SLMConfiguration.Model
 
                 // Only the first Products element is read. If there is none, FirstOrDefault
                 // returns null and the call throws, which ends in the message box.
-                var licensexml = from lv1 in XDocument.Load(GetSLMConfigFile()).Descendants("Products").Select(setting => setting).FirstOrDefault().Descendants("Product")
+                var licensexml = from lv1 in XDocument.Load(GetSLMConfigFile()).Descendants("Products").FirstOrDefault().Descendants("Product")
                                  where lv1.Attribute("Visibility") == null || (lv1.Attribute("Visibility") != null && lv1.Attribute("Visibility").Value != "Hide")
                                  select new
                                  {
@@ -104,12 +104,12 @@ namespace SLMConfiguration.Model
                 List<Product> productlist = new List<Product>();
                 foreach (var lvl1 in licensexml)
                 {
-                    Product product = new Product(lvl1.Header.ToString().Trim());
+                    Product product = new Product(lvl1.Header.Trim());
                     foreach (var lvl2 in lvl1.Children)
                     {
                         // Each LicenseName attribute gets the "SLM_" prefix, then surrounding
                         // spaces are trimmed. A License element without LicenseName throws.
-                        License lic = new License(("SLM_" + lvl2.Attribute("LicenseName").Value.ToString()).Trim());
+                        License lic = new License(("SLM_" + lvl2.Attribute("LicenseName").Value).Trim());
                         liclist.Add(lic);
                     }
                     // Every product is given the same liclist, which keeps growing across
@@ -144,7 +144,7 @@ namespace SLMConfiguration.Model
                     parentdoc.Save(GetSLMCommuteSetting());
                 }
                 XDocument doc = XDocument.Load(GetSLMCommuteSetting());
-                XElement parent = doc.Descendants("Servers").Select(setting => setting).FirstOrDefault();
+                XElement parent = doc.Descendants("Servers").FirstOrDefault();
                 if (parent != null)
                 {
                     // RemoveAll also drops any attributes on the existing Servers element, not
@@ -155,7 +155,7 @@ namespace SLMConfiguration.Model
                         // Servers with a null or empty name are not written.
                         if (!string.IsNullOrEmpty(server.ServerName))
                         {
-                            XElement serverElement = new XElement("Server", new XAttribute("ServerName", server.ServerName.ToString()));
+                            XElement serverElement = new XElement("Server", new XAttribute("ServerName", server.ServerName));
                             parent.Add(serverElement);
                         }
                     }
@@ -167,7 +167,7 @@ namespace SLMConfiguration.Model
                     {
                         if (!string.IsNullOrEmpty(server.ServerName))
                         {
-                            XElement serverElement = new XElement("Server", new XAttribute("ServerName", server.ServerName.ToString()));
+                            XElement serverElement = new XElement("Server", new XAttribute("ServerName", server.ServerName));
                             parent.Add(serverElement);
                         }
                     }
@@ -194,7 +194,7 @@ namespace SLMConfiguration.Model
                 // A missing settings file gives an empty list with no message.
                 if (File.Exists(GetSLMCommuteSetting()))
                 {
-                    XElement serversElement = XDocument.Load(GetSLMCommuteSetting()).Descendants("Servers").Select(setting => setting).FirstOrDefault();
+                    XElement serversElement = XDocument.Load(GetSLMCommuteSetting()).Descendants("Servers").FirstOrDefault();
                     if (serversElement != null)
                     {
                         var xml = from lv1 in serversElement.Descendants("Server")
@@ -206,7 +206,7 @@ namespace SLMConfiguration.Model
                                   };
                         foreach (var item in xml)
                         {
-                            serversList.Add(item.Header.ToString().Trim());
+                            serversList.Add(item.Header.Trim());
                         }
                     }
 
@@ -228,7 +228,7 @@ namespace SLMConfiguration.Model
 
                 // A Product with Visibility="Hide" is skipped. A missing Visibility attribute or
                 // any other value keeps it.
-                var productxml = from lv1 in XDocument.Load(GetSLMConfigFile()).Descendants("Products").Select(setting => setting).FirstOrDefault().Descendants("Product")
+                var productxml = from lv1 in XDocument.Load(GetSLMConfigFile()).Descendants("Products").FirstOrDefault().Descendants("Product")
                                  where lv1.Attribute("Visibility") == null || (lv1.Attribute("Visibility") != null && lv1.Attribute("Visibility").Value != "Hide")
                                  select new
                                  {
@@ -239,13 +239,13 @@ namespace SLMConfiguration.Model
                 List<Product> productlist = new List<Product>();
                 foreach (var lvl1 in productxml)
                 {
-                    Product product = new Product(lvl1.Header.ToString().Trim());
+                    Product product = new Product(lvl1.Header.Trim());
                     // Each product gets its own list, unlike LoadLicenseXML.
                     List<License> licenses = new List<License>();
                     foreach (var lvl2 in lvl1.Children)
                     {
 
-                        License lic = new License(("SLM_" + lvl2.Attribute("LicenseName").Value.ToString()).Trim());
+                        License lic = new License(("SLM_" + lvl2.Attribute("LicenseName").Value).Trim());
                         licenses.Add(lic);
                     }
                     product.Licenses = licenses;
@@ -358,12 +358,12 @@ namespace SLMConfiguration.Model
             }
             catch (UnauthorizedAccessException ex)
             {
-                System.Diagnostics.Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message.ToString(), "ERROR");
+                System.Diagnostics.Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message, "ERROR");
                 return false;
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message.ToString(), "ERROR");
+                System.Diagnostics.Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message, "ERROR");
                 return false;
             }
         }
@@ -422,7 +422,7 @@ namespace SLMConfiguration.Model
 
             catch (Exception ex)
             {
-                System.Diagnostics.Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceError, "Exception:"+ex.Message.ToString(), "ERROR");
+                System.Diagnostics.Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceError, "Exception:"+ex.Message, "ERROR");
             }
             System.Diagnostics.Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceVerbose, "EXIT", "VERBOSE");
         }
