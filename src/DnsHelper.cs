@@ -93,7 +93,7 @@ namespace SLMConfiguration
         static public string GetServerMachineName(string hostname)
         {
             IPAddress ipOut = null;
-            string serverMachineNamename = "";
+            string serverMachineName = "";
             try
             {
                 bool isIPaddress = IPAddress.TryParse(hostname, out ipOut);
@@ -103,14 +103,14 @@ namespace SLMConfiguration
                 }
                 // Keeps the first label, so "myhost.domain.com" gives "myhost", and a failed
                 // reverse lookup leaves "" here, which is returned.
-                serverMachineNamename = hostname.Split(new char[] { '.' })[0];
+                serverMachineName = hostname.Split(new char[] { '.' })[0];
             }
             catch (Exception ex)
             {
                 Trace.WriteLineIf(BelneLia.SLM.SLMCommute.Log.SLMTraceListener.TraceSwitch.TraceError, "ERROR" + ex.Message, "ERROR");
                 return hostname;
             }
-            return serverMachineNamename;
+            return serverMachineName;
         }
         public static bool IsLocal(IPAddress address)
         {
