@@ -33,8 +33,8 @@ namespace SLMConfiguration.Model
         private const string strHelpExtractExePath_Key = "HtmlHelpExtractor";
 
         // HtmlHelp FolderLocation Key
-        private const string strHtmlHelpFolderLocation1 = "HtmlHelp";
-        private const string strHtmlHelpFolderLocation2 = "FolderLocation";
+        private const string strHtmlHelpFolderLocationPrefix = "HtmlHelp";
+        private const string strHtmlHelpFolderLocationSuffix = "FolderLocation";
 
         // Reg Key Path
         private const string strRegDllPath_key = "";
@@ -109,11 +109,11 @@ namespace SLMConfiguration.Model
             // "HtmlHelp12FolderLocation".
             if (Environment.Is64BitProcess)
             {
-                strHtmlHelpFolderLocationKeyName = strHtmlHelpFolderLocation1 + strProdVerMajor + strHtmlHelpFolderLocation2 + "64";
+                strHtmlHelpFolderLocationKeyName = strHtmlHelpFolderLocationPrefix + strProdVerMajor + strHtmlHelpFolderLocationSuffix + "64";
             }
             else
             {
-                strHtmlHelpFolderLocationKeyName = strHtmlHelpFolderLocation1 + strProdVerMajor + strHtmlHelpFolderLocation2;
+                strHtmlHelpFolderLocationKeyName = strHtmlHelpFolderLocationPrefix + strProdVerMajor + strHtmlHelpFolderLocationSuffix;
             }
 
 
@@ -126,8 +126,8 @@ namespace SLMConfiguration.Model
             productSetupRegKey.Close();
 
 
-            string strLastRelBldPlusHtmlHelpDLLName = Path.Combine(strHtmlDir, strHtmlHelp_Dll);
-            if (!File.Exists(strLastRelBldPlusHtmlHelpDLLName))
+            string strHtmlHelpDllPath = Path.Combine(strHtmlDir, strHtmlHelp_Dll);
+            if (!File.Exists(strHtmlHelpDllPath))
             {
                 strError = HTMLHELP_DLL_NOT_FOUND;
                 return false;
@@ -139,9 +139,9 @@ namespace SLMConfiguration.Model
             bool loadTheLibrary=false;
             // The library is loaded only after this check passes; a false result leaves
             // _helpDllVar null and no code from the file runs.
-            loadTheLibrary=verifyTheLibrary.VerifyFileIsAspenSigned(strLastRelBldPlusHtmlHelpDLLName);
+            loadTheLibrary=verifyTheLibrary.VerifyFileIsAspenSigned(strHtmlHelpDllPath);
 
-            _helpDllVar = loadTheLibrary ? Assembly.LoadFile(strLastRelBldPlusHtmlHelpDLLName) : null;
+            _helpDllVar = loadTheLibrary ? Assembly.LoadFile(strHtmlHelpDllPath) : null;
 
             // dll could not be loaded so Html Help is not available
             if (_helpDllVar == null)
