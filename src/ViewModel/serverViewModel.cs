@@ -24,15 +24,15 @@ namespace SLMConfiguration.ViewModel
             // there are not picked up.
             IsAbleToWriteToRegistry = cvm.IsAbleToWriteToRegistry;
         }
-        public ServerViewModel(string _serverName, string _serverIP, ObservableCollection<BucketViewModel> _buckets)
+        public ServerViewModel(string serverName, string serverIP, ObservableCollection<BucketViewModel> buckets)
         {
-            _server = new Server() { ServerName = _serverName, ServerIP = _serverIP };
-            _server.Buckets = _buckets;
+            _server = new Server() { ServerName = serverName, ServerIP = serverIP };
+            _server.Buckets = buckets;
         }
-        public ServerViewModel(string _serverName, string _serverIP, ObservableCollection<BucketViewModel> _buckets, ConfigurationViewModel cvm)
+        public ServerViewModel(string serverName, string serverIP, ObservableCollection<BucketViewModel> buckets, ConfigurationViewModel cvm)
         {
-            _server = new Server() { ServerName = _serverName, ServerIP = _serverIP };
-            _server.Buckets = _buckets;
+            _server = new Server() { ServerName = serverName, ServerIP = serverIP };
+            _server.Buckets = buckets;
             _cvm = cvm;
             IsAbleToWriteToRegistry = cvm.IsAbleToWriteToRegistry;
         }
