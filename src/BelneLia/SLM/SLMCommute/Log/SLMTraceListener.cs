@@ -56,7 +56,6 @@ namespace BelneLia.SLM.SLMCommute.Log
             var methodsMessage = new StringBuilder();
 
             var stackTrace = new StackTrace(true);
-            string headerPrependedSpace = "";
             for (int index = 0; index < stackTrace.FrameCount; index++)
             {
                 //Retrieve StackFrame from StackTrace Frame Index
@@ -71,7 +70,6 @@ namespace BelneLia.SLM.SLMCommute.Log
                 methodsMessage.Append(stackFrame.GetFileName());
                 methodsMessage.Append(" Line Number: ");
                 methodsMessage.Append(stackFrame.GetFileLineNumber());
-                headerPrependedSpace += "  ";
             }
             return methodsMessage.ToString();
         }
@@ -81,7 +79,6 @@ namespace BelneLia.SLM.SLMCommute.Log
         private string getPreambleMessage()
         {
             //Create StringBuilder to record Method Logging
-            string preambleMessage = null;
             var methodsMessage = new StringBuilder();
             var stackTrace = new StackTrace();
             int index = 0; //keep track of method invovked
@@ -104,8 +101,7 @@ namespace BelneLia.SLM.SLMCommute.Log
             methodsMessage.Append(".");
             methodsMessage.Append(methodInfo.Name);
             methodsMessage.Append(" ");
-            preambleMessage = methodsMessage.ToString();
-            return preambleMessage;
+            return methodsMessage.ToString();
 
         }
 
