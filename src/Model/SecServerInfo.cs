@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using BelneLia.SLM.SLMCommute.Log;
 using Microsoft.Win32;
-using SLMConfiguration.Model;
 
 namespace SLMConfiguration.Model
 {
@@ -465,7 +464,7 @@ namespace SLMConfiguration.Model
             {
                 using (RegistryKey localMachine = Registry.LocalMachine)
                 {
-                    RegistryKey regKey = localMachine.OpenSubKey(SecServerInfo.m_SlmConfigKey, RegistryKeyPermissionCheck.Default);
+                    RegistryKey regKey = localMachine.OpenSubKey(m_SlmConfigKey, RegistryKeyPermissionCheck.Default);
                     if (regKey != null)
                     {
                         //Check if expected keys are in the registry.
@@ -492,7 +491,7 @@ namespace SLMConfiguration.Model
             {
                 using (RegistryKey localMachine = Registry.LocalMachine)
                 {
-                    RegistryKey regKey = localMachine.OpenSubKey(SecServerInfo.m_SlmConfigKey, true);
+                    RegistryKey regKey = localMachine.OpenSubKey(m_SlmConfigKey, true);
                     if (regKey != null)
                     {
                         if (originalValue != -1)
@@ -519,7 +518,7 @@ namespace SLMConfiguration.Model
             {
                 using (RegistryKey localMachine = Registry.LocalMachine)
                 {
-                    RegistryKey regKey = localMachine.OpenSubKey(SecServerInfo.m_SlmConfigKey, true);
+                    RegistryKey regKey = localMachine.OpenSubKey(m_SlmConfigKey, true);
                     if (regKey != null)
                     {
                         if (originalValue != -1)
@@ -550,7 +549,7 @@ namespace SLMConfiguration.Model
             {
                 using (RegistryKey localMachine = Registry.LocalMachine)
                 {
-                    RegistryKey regKey = localMachine.OpenSubKey(SecServerInfo.m_SlmConfigKey, true);
+                    RegistryKey regKey = localMachine.OpenSubKey(m_SlmConfigKey, true);
                     if (regKey != null)
                     {
                         regKey.SetValue(m_SuppressBroadcasts, 1, RegistryValueKind.DWord);
@@ -576,7 +575,7 @@ namespace SLMConfiguration.Model
             {
                 using (RegistryKey localMachine = Registry.LocalMachine)
                 {
-                    RegistryKey regKey = localMachine.OpenSubKey(SecServerInfo.m_SlmConfigKey, true);
+                    RegistryKey regKey = localMachine.OpenSubKey(m_SlmConfigKey, true);
                     if (regKey != null)
                     {
                         regKey.SetValue(m_SearchAllBuckets, 1, RegistryValueKind.DWord);
@@ -602,7 +601,7 @@ namespace SLMConfiguration.Model
             {
                 using (RegistryKey localMachine = Registry.LocalMachine)
                 {
-                    RegistryKey regKey = localMachine.OpenSubKey(SecServerInfo.m_SlmConfigKey, true);
+                    RegistryKey regKey = localMachine.OpenSubKey(m_SlmConfigKey, true);
                     if (regKey != null)
                     {
                         regKey.SetValue(m_IgnoreLocal, 1, RegistryValueKind.DWord);
@@ -666,8 +665,7 @@ namespace SLMConfiguration.Model
                 localMachine.DeleteSubKey(@"SOFTWARE\BELNELIA\SLM\Configuration\Servers", false);
 
                 RegistryKey regKey = localMachine.CreateSubKey(@"SOFTWARE\BELNELIA\SLM\Configuration\Servers", RegistryKeyPermissionCheck.Default);
-                int i = 1;
-                regKey?.SetValue(i.ToString(), m_ForceServer, RegistryValueKind.String);
+                regKey?.SetValue("1", m_ForceServer, RegistryValueKind.String);
                 regKey?.Close();
 
             }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Xml.Serialization;
 using System.IO;
-using SLMConfiguration.Model;
 using System.Security.Principal;
 using BelneLia.SLM.SLMCommute.Log;
 namespace SLMConfiguration.Model
@@ -380,7 +379,7 @@ namespace SLMConfiguration.Model
             {
                 // LoadProductXML returns null when config.xml cannot be read. The foreach then
                 // throws, and the catch leaves bucket.Products unchanged.
-                List<Product> ps = XmlHelper.LoadProductXML();
+                List<Product> ps = LoadProductXML();
                 List<Product> plist = new List<Product>();
                 foreach (Product p in ps)
                 {
