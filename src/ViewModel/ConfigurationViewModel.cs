@@ -74,7 +74,7 @@ namespace SLMConfiguration.ViewModel
             IsAbleToWriteToRegistry = CanWriteKey();
             _configuration = new Configuration();
             _configuration.ExpiryReminder = 60;
-            SecServerInfo lss = new SecServerInfo();
+            SecServerInfo secServerInfo = new SecServerInfo();
             this._enableApplyChanges = false;
             ApplyChangesMessage = "Retrieving servers, please wait";
 
@@ -123,8 +123,8 @@ namespace SLMConfiguration.ViewModel
             LocationName = SLMRegistry.SLMRegistryInformation.strLocationName;
             ResolveServerNames = SLMRegistry.SLMRegistryInformation.resolveServerName;
 
-            lss.Release();
-            lss = null;
+            secServerInfo.Release();
+            secServerInfo = null;
             // Create the backgound workers
 
             this.AddServerbw = new BackgroundWorker();
@@ -223,7 +223,7 @@ namespace SLMConfiguration.ViewModel
                 {
                     if (String.IsNullOrEmpty(_txtAddServer) == false)
                     {
-                        SecServerInfo lss = new SecServerInfo();
+                        SecServerInfo secServerInfo = new SecServerInfo();
 
                         bool lbfollower = false;
                         string leaderServer = "";
@@ -422,7 +422,7 @@ namespace SLMConfiguration.ViewModel
                                 // is an error, and an empty one gets a default text. lbfollower
                                 // and leaderServer tell whether the server is a follower and which
                                 // server leads it.
-                                lss.GetRedundantServerList(_txtAddServer, ref lbfollower, ref leaderServer, ref redundServers, ref msg);
+                                secServerInfo.GetRedundantServerList(_txtAddServer, ref lbfollower, ref leaderServer, ref redundServers, ref msg);
 
                                 if (msg != null)
                                 {
@@ -459,7 +459,7 @@ namespace SLMConfiguration.ViewModel
                                 }
                                 else if (lbfollower == false)
                                 {
-                                    tmp = lss.VerifyLicenseCheckoutOnServer(_txtAddServer);
+                                    tmp = secServerInfo.VerifyLicenseCheckoutOnServer(_txtAddServer);
                                     if (String.IsNullOrEmpty(tmp))
                                     {
                                         leaderServer = _txtAddServer;
@@ -534,7 +534,7 @@ namespace SLMConfiguration.ViewModel
                                 // Buckets always come from the leader, whether that is the entered
                                 // server itself or the one chosen above. msg is reset because it
                                 // still holds the redundancy result.
-                                lss.GetBucketList(leaderServer, ref buckets, ref msg);
+                                secServerInfo.GetBucketList(leaderServer, ref buckets, ref msg);
                                 // Display-name rules: a non-follower takes the reverse lookup of
                                 // its IP, and a follower takes the host name of its leader. Both
                                 // fall back to the current value when the lookup gives nothing.
@@ -561,14 +561,14 @@ namespace SLMConfiguration.ViewModel
                                 }
 
                                 List<string> lstFollowerAliases = new List<string>();
-                                ServerViewModel ss;
+                                ServerViewModel newServer;
                                 // There are three naming modes. When names are resolved, the entry
                                 // shows the leader host and its IP. A follower added without
                                 // resolving shows the alias picked by the user. Otherwise the
                                 // entry shows the text as typed with the leader's IP.
                                 if (ResolveServerNames)
                                 {
-                                    ss = new ServerViewModel(this) { Server = new Server { ServerName = leaderServer, ServerIP = DnsHelper.GetIPAddress(leaderServer) } };
+                                    newServer = new ServerViewModel(this) { Server = new Server { ServerName = leaderServer, ServerIP = DnsHelper.GetIPAddress(leaderServer) } };
                                 }
                                 else if (!ResolveServerNames & lbfollower)
                                 {
@@ -598,11 +598,11 @@ namespace SLMConfiguration.ViewModel
                                         return;
                                     }
 
-                                    ss = new ServerViewModel(this) { Server = new Server { ServerName = leadServerAlias, ServerIP = DnsHelper.GetIPAddress(cachedServerIP) } };
+                                    newServer = new ServerViewModel(this) { Server = new Server { ServerName = leadServerAlias, ServerIP = DnsHelper.GetIPAddress(cachedServerIP) } };
                                 }
                                 else
                                 {
-                                    ss = new ServerViewModel(this) { Server = new Server { ServerName = cachedServerIP, ServerIP = DnsHelper.GetIPAddress(leaderServer) } };
+                                    newServer = new ServerViewModel(this) { Server = new Server { ServerName = cachedServerIP, ServerIP = DnsHelper.GetIPAddress(leaderServer) } };
                                 }
 
                                 // Empty bucket names are dropped. Every bucket of a newly added
@@ -611,13 +611,13 @@ namespace SLMConfiguration.ViewModel
                                 {
                                     if (bucketName != "")
                                     {
-                                        ss.Buckets.Add(new BucketViewModel(this) { Bucket = new Bucket { BucketName = bucketName, Selected = true } });
+                                        newServer.Buckets.Add(new BucketViewModel(this) { Bucket = new Bucket { BucketName = bucketName, Selected = true } });
                                     }
                                 }
 
                                 //Check if follower server alias matches with an existing server.
-                                string aliasses = ss.ServerName;
-                                string ipAddresses = ss.ServerIP;
+                                string aliasses = newServer.ServerName;
+                                string ipAddresses = newServer.ServerIP;
                                 IList<string> addLeader;
                                 // A follower added without name resolution uses the aliases chosen
                                 // in the dialog. Every other case uses the full redundant list
@@ -664,8 +664,8 @@ namespace SLMConfiguration.ViewModel
 
                                     // Aliases equal to the new entry's own name or IP are not
                                     // repeated.
-                                    if (!String.Equals(addServer, ss.ServerName, StringComparison.OrdinalIgnoreCase) &&
-                                        !String.Equals(addServer, ss.ServerIP, StringComparison.OrdinalIgnoreCase))
+                                    if (!String.Equals(addServer, newServer.ServerName, StringComparison.OrdinalIgnoreCase) &&
+                                        !String.Equals(addServer, newServer.ServerIP, StringComparison.OrdinalIgnoreCase))
                                     {
                                         // An IP alias is shown by its host name when reverse
                                         // lookup succeeds and that name differs from the primary.
@@ -678,7 +678,7 @@ namespace SLMConfiguration.ViewModel
                                                 host = DnsHelper.GetHostName(addServer);
                                                 if (!String.IsNullOrEmpty(host))
                                                 {
-                                                    if (!String.Equals(host, ss.ServerName, StringComparison.OrdinalIgnoreCase))
+                                                    if (!String.Equals(host, newServer.ServerName, StringComparison.OrdinalIgnoreCase))
                                                     {
                                                         aliasses = aliasses + Environment.NewLine + "    " + host;
                                                         ipAddresses = ipAddresses + Environment.NewLine ;
@@ -710,7 +710,7 @@ namespace SLMConfiguration.ViewModel
                                             aliasIP = DnsHelper.GetIPAddress(addServer);
                                             if (!String.IsNullOrEmpty(aliasIP))
                                             {
-                                                if (!String.Equals(aliasIP, ss.ServerIP, StringComparison.OrdinalIgnoreCase))
+                                                if (!String.Equals(aliasIP, newServer.ServerIP, StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     aliasHost = DnsHelper.GetHostName(aliasIP);
                                                     if (!String.IsNullOrEmpty(aliasHost) && (ResolveServerNames & !lbfollower))
@@ -734,14 +734,14 @@ namespace SLMConfiguration.ViewModel
                                     }
                                 }
 
-                                ss.ServerName = aliasses;
-                                ss.ServerIP = ipAddresses;
+                                newServer.ServerName = aliasses;
+                                newServer.ServerIP = ipAddresses;
 
                                 // Servers is bound to the UI, so the add goes through the
                                 // dispatcher.
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    this.Servers.Add(ss);
+                                    this.Servers.Add(newServer);
                                 });
 
                                 // This flag makes the next Apply force a license update (see
@@ -759,10 +759,10 @@ namespace SLMConfiguration.ViewModel
                             }
                             finally
                             {
-                                lss.Release();
+                                secServerInfo.Release();
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    lss = null;
+                                    secServerInfo = null;
                                 });
                             }
                         }
@@ -944,7 +944,7 @@ namespace SLMConfiguration.ViewModel
             try
             {
                 l_servers = new List<ServerViewModel>();
-                SecServerInfo bw_lss = new SecServerInfo();
+                SecServerInfo secServerInfo = new SecServerInfo();
 
                 foreach (KeyValuePair<string, List<string>> kvp in SLMRegistry.SLMRegistryInformation.RedunServers)
                 {
@@ -975,7 +975,7 @@ namespace SLMConfiguration.ViewModel
 
                     List<string> buckets = new List<string>();
                     string tmp = "";
-                    bw_lss.GetBucketList(kvp.Key, ref buckets, ref tmp);
+                    secServerInfo.GetBucketList(kvp.Key, ref buckets, ref tmp);
                     // A server whose list can't be read offers its saved buckets instead, so they
                     // stay selected and the next Apply keeps them.
                     if (!String.IsNullOrEmpty(tmp) && SLMRegistry.SLMRegistryInformation.ServerBuckets.ContainsKey(kvp.Key))
@@ -1036,8 +1036,8 @@ namespace SLMConfiguration.ViewModel
                     }
                     l_servers.Add(svm);
                 }
-                bw_lss.Release();
-                bw_lss = null;
+                secServerInfo.Release();
+                secServerInfo = null;
             }
             catch (Exception ex)
             {
@@ -1990,7 +1990,7 @@ namespace SLMConfiguration.ViewModel
         /// </summary>
         public void PopulateServers()
         {
-            SecServerInfo lss = new SecServerInfo();
+            SecServerInfo secServerInfo = new SecServerInfo();
             string aliasses, ipAddresses, tmp;
 
             bool foundBucket = false;
@@ -2009,7 +2009,7 @@ namespace SLMConfiguration.ViewModel
                 }
                 List<string> buckets = new List<string>();
                 tmp = "";
-                lss.GetBucketList(kvp.Key, ref buckets, ref tmp);
+                secServerInfo.GetBucketList(kvp.Key, ref buckets, ref tmp);
                 // As in the preload, a server whose list can't be read offers its saved buckets.
                 if (!String.IsNullOrEmpty(tmp) && SLMRegistry.SLMRegistryInformation.ServerBuckets.ContainsKey(kvp.Key))
                 {
@@ -2067,8 +2067,8 @@ namespace SLMConfiguration.ViewModel
 
                 this.Servers.Add(svm);
             }
-            lss.Release();
-            lss = null;
+            secServerInfo.Release();
+            secServerInfo = null;
         }
 
         public void ForceUpdateIniList()
