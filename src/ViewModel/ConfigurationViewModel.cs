@@ -616,7 +616,7 @@ namespace SLMConfiguration.ViewModel
                                 }
 
                                 //Check if follower server alias matches with an existing server.
-                                string aliasses = newServer.ServerName;
+                                string aliases = newServer.ServerName;
                                 string ipAddresses = newServer.ServerIP;
                                 IList<string> addLeader;
                                 // A follower added without name resolution uses the aliases chosen
@@ -680,19 +680,19 @@ namespace SLMConfiguration.ViewModel
                                                 {
                                                     if (!String.Equals(host, newServer.ServerName, StringComparison.OrdinalIgnoreCase))
                                                     {
-                                                        aliasses = aliasses + Environment.NewLine + "    " + host;
+                                                        aliases = aliases + Environment.NewLine + "    " + host;
                                                         ipAddresses = ipAddresses + Environment.NewLine ;
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    aliasses = aliasses + Environment.NewLine + "    " + addServer;
+                                                    aliases = aliases + Environment.NewLine + "    " + addServer;
                                                     ipAddresses = ipAddresses + Environment.NewLine;
                                                 }
                                             }
                                             else
                                             {
-                                                aliasses = aliasses + Environment.NewLine + "    " + addServer;
+                                                aliases = aliases + Environment.NewLine + "    " + addServer;
                                                 ipAddresses = ipAddresses + Environment.NewLine;
                                             }
 
@@ -715,26 +715,26 @@ namespace SLMConfiguration.ViewModel
                                                     aliasHost = DnsHelper.GetHostName(aliasIP);
                                                     if (!String.IsNullOrEmpty(aliasHost) && (ResolveServerNames & !lbfollower))
                                                     {
-                                                        aliasses = aliasses + Environment.NewLine + "    " + aliasHost;
+                                                        aliases = aliases + Environment.NewLine + "    " + aliasHost;
                                                         ipAddresses = ipAddresses + Environment.NewLine;
                                                     }
                                                     else
                                                     {
-                                                        aliasses = aliasses + Environment.NewLine + "    " + addServer;
+                                                        aliases = aliases + Environment.NewLine + "    " + addServer;
                                                         ipAddresses = ipAddresses + Environment.NewLine;
                                                     }
                                                 }
                                             }
                                             else
                                             {
-                                                aliasses = aliasses + Environment.NewLine + "    " + addServer;
+                                                aliases = aliases + Environment.NewLine + "    " + addServer;
                                                 ipAddresses = ipAddresses + Environment.NewLine;
                                             }
                                         }
                                     }
                                 }
 
-                                newServer.ServerName = aliasses;
+                                newServer.ServerName = aliases;
                                 newServer.ServerIP = ipAddresses;
 
                                 // Servers is bound to the UI, so the add goes through the
@@ -1019,7 +1019,7 @@ namespace SLMConfiguration.ViewModel
 
                     if (kvp.Value.Count > 1)
                     {
-                        string aliasses = svm.ServerName;
+                        string aliases = svm.ServerName;
                         string ipAdd = svm.ServerIP;
                         foreach (string alias in kvp.Value)
                         {
@@ -1027,11 +1027,11 @@ namespace SLMConfiguration.ViewModel
                             // is case-sensitive.
                             if (alias != svm.ServerName && alias != svm.ServerIP)
                             {
-                                aliasses = aliasses + Environment.NewLine + "    " + alias;
+                                aliases = aliases + Environment.NewLine + "    " + alias;
                                 ipAdd = ipAdd + Environment.NewLine;
                             }
                         }
-                        svm.ServerName = aliasses;
+                        svm.ServerName = aliases;
                         svm.ServerIP = ipAdd;
                     }
                     l_servers.Add(svm);
@@ -1991,7 +1991,7 @@ namespace SLMConfiguration.ViewModel
         public void PopulateServers()
         {
             SecServerInfo secServerInfo = new SecServerInfo();
-            string aliasses, ipAddresses, tmp;
+            string aliases, ipAddresses, tmp;
 
             bool foundBucket = false;
             ServerViewModel svm;
@@ -2050,18 +2050,18 @@ namespace SLMConfiguration.ViewModel
 
                 if (kvp.Value.Count > 1)
                 {
-                    aliasses = svm.ServerName;
+                    aliases = svm.ServerName;
                     ipAddresses = svm.ServerIP;
                     foreach (string alias in kvp.Value)
                     {
                         if (alias != svm.ServerName && alias != svm.ServerIP)
                         {
-                            aliasses = aliasses + Environment.NewLine + "    " + alias;
+                            aliases = aliases + Environment.NewLine + "    " + alias;
                             ipAddresses = ipAddresses + Environment.NewLine;
                         }
 
                     }
-                    svm.ServerName = aliasses;
+                    svm.ServerName = aliases;
                     svm.ServerIP = ipAddresses;
                 }
 
