@@ -71,10 +71,6 @@ namespace SLMConfiguration.Model
                         // whole bracket.
                         _mySecServer = new Interop.SECSERVEROBJECTLib.SecServer();
                     }
-                    catch (Exception)
-                    {
-                        throw;
-                    }
                     finally
                     {
                         if (disabledBroadcasts)
