@@ -451,10 +451,8 @@ namespace SLMConfiguration.Model
                     if (rkTemp != null)
                     {
                         string[] Keys = rkTemp.GetValueNames();
-                        // The value names are numbers, so shorter names sort first. Names "1",
-                        // "2" and "10" load in the order "1", "2", "10", and Servers follows that
-                        // order.
-                        Keys = Keys.OrderBy(k => k.Length).ThenBy(k => k, StringComparer.InvariantCulture).ToArray();
+                        // Servers follows the number order of the value names.
+                        Keys = InNumberOrder(Keys);
 
                         foreach (string myKey in Keys)
                         {
@@ -497,6 +495,15 @@ namespace SLMConfiguration.Model
                 // For now, just tell me what happened.
                 Trace.WriteLineIf(SLMTraceListener.TraceSwitch.TraceError, "ERROR" + exc.Message, "ERROR");
             }
+        }
+
+        /// <summary>
+        /// The Servers key's value names are numbers, so shorter names sort first: "1", "2" and
+        /// "10" come in that order.
+        /// </summary>
+        internal static string[] InNumberOrder(string[] valueNames)
+        {
+            return valueNames.OrderBy(k => k.Length).ThenBy(k => k, StringComparer.InvariantCulture).ToArray();
         }
 
         /// <summary>

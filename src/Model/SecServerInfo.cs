@@ -631,8 +631,7 @@ namespace SLMConfiguration.Model
                 {
                     //Check if expected keys are in the registry.
                     string[] keyValues = regKey.GetValueNames();
-                    // The value names are numbers, so shorter names sort first: "2" before "10".
-                    keyValues = keyValues.OrderBy(k => k.Length).ThenBy(k => k, StringComparer.InvariantCulture).ToArray();
+                    keyValues = SLMRegistry.InNumberOrder(keyValues);
                     foreach (var keyValue in keyValues)
                     {
                         if (keyValue.Length > 0)
