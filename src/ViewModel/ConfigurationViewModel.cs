@@ -976,13 +976,7 @@ namespace SLMConfiguration.ViewModel
                     List<string> buckets = new List<string>();
                     string tmp = "";
                     secServerInfo.GetBucketList(kvp.Key, ref buckets, ref tmp);
-                    // A server whose list can't be read offers its saved buckets instead, so they
-                    // stay selected and the next Apply keeps them.
-                    if (!String.IsNullOrEmpty(tmp) && SLMRegistry.SLMRegistryInformation.ServerBuckets.ContainsKey(kvp.Key))
-                    {
-                        buckets = SLMRegistry.SLMRegistryInformation.ServerBuckets[kvp.Key];
-                        tmp = "";
-                    }
+                    OfferSavedBucketsIfUnread(kvp.Key, ref buckets, ref tmp);
 
                     // Buckets appear only when the list could be read or was stood in for above
                     // (empty tmp) and the registry has saved buckets for this key. Saved buckets
@@ -1043,6 +1037,19 @@ namespace SLMConfiguration.ViewModel
             {
                 this.StatusErrorColor = Properties.Resources.StatusMessageColorError;
                 this.ApplyChangesMessage = ex.ToString();
+            }
+        }
+
+        /// <summary>
+        /// A server whose bucket list can't be read (a non-empty error) offers its saved buckets
+        /// instead and clears the error, so they stay selected and the next Apply keeps them.
+        /// </summary>
+        private static void OfferSavedBucketsIfUnread(string server, ref List<string> buckets, ref string error)
+        {
+            if (!String.IsNullOrEmpty(error) && SLMRegistry.SLMRegistryInformation.ServerBuckets.ContainsKey(server))
+            {
+                buckets = SLMRegistry.SLMRegistryInformation.ServerBuckets[server];
+                error = "";
             }
         }
 
@@ -2010,12 +2017,7 @@ namespace SLMConfiguration.ViewModel
                 List<string> buckets = new List<string>();
                 tmp = "";
                 secServerInfo.GetBucketList(kvp.Key, ref buckets, ref tmp);
-                // As in the preload, a server whose list can't be read offers its saved buckets.
-                if (!String.IsNullOrEmpty(tmp) && SLMRegistry.SLMRegistryInformation.ServerBuckets.ContainsKey(kvp.Key))
-                {
-                    buckets = SLMRegistry.SLMRegistryInformation.ServerBuckets[kvp.Key];
-                    tmp = "";
-                }
+                OfferSavedBucketsIfUnread(kvp.Key, ref buckets, ref tmp);
 
                 if (String.IsNullOrEmpty(tmp))
                 {
